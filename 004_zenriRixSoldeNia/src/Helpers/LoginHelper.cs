@@ -1,0 +1,38 @@
+using System;
+using DevOne.Security.Cryptography.BCrypt;
+
+namespace zenriRix.SoldeNia.Helpers {
+    internal static class LoginHelper {
+        #region AUTHENTICATION
+
+        /// <summary>
+        /// Generates the first time temporal password.
+        /// </summary>
+        /// <param name="username">The username.</param>
+        /// <returns>System.String.</returns>
+        internal static string GenerateFirstTimeLogin(string username) {
+            try {
+                return string.Format("{0}_{1}@temp", username, DateTime.Today.ToString("yyyyMMdd"));
+            } catch (Exception) {
+                return "";
+            }
+        }
+
+
+        /// <summary>
+        /// Hash the user password
+        /// </summary>
+        /// <param name="password">The password.</param>
+        /// <param name="salt">The salt.</param>
+        /// <returns>String.</returns>
+        internal static string HashPassword(string password, string salt) {
+            try {
+                return BCryptHelper.HashPassword(password, salt);
+            } catch (Exception) {
+                return "";
+            }
+        }
+        #endregion
+
+    }
+}
