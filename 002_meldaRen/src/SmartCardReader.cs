@@ -533,12 +533,10 @@ namespace meldaRen
 
                             ulong lreturn;
 
-                            // BitConverter.ToInt32 needs four bytes, so a serial shorter than 4
-                            // bytes throws. A value with the top bit set is sign-extended when
-                            // cast to ulong: C3 B2 A1 84 reversed reads as negative and turns into
-                            // a 20-digit number.
+                            // BitConverter.ToUInt32 needs four bytes, so a serial shorter than 4
+                            // bytes throws. It reads unsigned, so C3 B2 A1 84 gives 3283263876.
                             if (serial.Length <= 4)
-                                lreturn = (ulong)BitConverter.ToInt32(serial, 0);
+                                lreturn = BitConverter.ToUInt32(serial, 0);
                             else
                             {
                                 // Longer serials are zero-padded to 8 bytes at the high end, so a

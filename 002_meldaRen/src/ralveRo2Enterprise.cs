@@ -52,8 +52,8 @@ namespace meldaRen
 
         public void setOff()
         {
-            clearPin (3);
-            clearPin (1);
+            clearPin (RED);
+            clearPin (GREEN);
         }
         private void ToggleRFModulation(bool state)
         {

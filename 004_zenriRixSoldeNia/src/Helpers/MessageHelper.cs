@@ -22,7 +22,7 @@ namespace zenriRix.SoldeNia.Helpers {
         /// <returns>DialogResult.</returns>
         public static DialogResult Show(Exception exception) {
             MessageType msgType = new MessageType();
-            msgType.FeedbackType = FeedbackType.Error;
+            msgType.FeedbackType = FeedbackType.ApplicationError;
             msgType.MessageHeading = exception.Message;
             msgType.ErrorCode = exception.HResult.ToString();
             msgType.MessageText = string.Format("An unanticipated error occured in {0} in the method {1}. \n\nWe haven't gotten round to documenting" +
