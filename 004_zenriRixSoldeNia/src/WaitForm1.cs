@@ -57,6 +57,7 @@ namespace zenriRix.SoldeNia
             // 
             // lblDescription
             // 
+            this.lblDescription.AutoSize = false;
             this.lblDescription.Location = new Point(15, 45);
             this.lblDescription.Name = "lblDescription";
             this.lblDescription.Size = new Size(320, 40);

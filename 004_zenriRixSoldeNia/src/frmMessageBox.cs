@@ -45,6 +45,7 @@ namespace zenriRix.SoldeNia
             // 
             this.lblHeading.Appearance.Font = new Font("Tahoma", 12F, FontStyle.Bold);
             this.lblHeading.Appearance.Options.UseFont = true;
+            this.lblHeading.AutoSize = false;
             this.lblHeading.Location = new Point(20, 20);
             this.lblHeading.Name = "lblHeading";
             this.lblHeading.Size = new Size(440, 24);
@@ -52,6 +53,7 @@ namespace zenriRix.SoldeNia
             // 
             // lblText
             // 
+            this.lblText.AutoSize = false;
             this.lblText.Location = new Point(20, 54);
             this.lblText.Name = "lblText";
             this.lblText.Size = new Size(440, 150);

@@ -153,8 +153,10 @@ namespace zenriRix.SoldeNia
             this.panelControl1.ResumeLayout(false);
             ((ISupportInitialize)this.grpOrganisations).EndInit();
             this.grpOrganisations.ResumeLayout(false);
+            this.grpOrganisations.PerformLayout();
             ((ISupportInitialize)this.grpUnits).EndInit();
             this.grpUnits.ResumeLayout(false);
+            this.grpUnits.PerformLayout();
             this.ResumeLayout(false);
         }
         #endregion

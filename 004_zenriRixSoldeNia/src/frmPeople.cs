@@ -132,6 +132,7 @@ namespace zenriRix.SoldeNia
             this.panelControl1.ResumeLayout(false);
             ((ISupportInitialize)this.grpPeople).EndInit();
             this.grpPeople.ResumeLayout(false);
+            this.grpPeople.PerformLayout();
             this.ResumeLayout(false);
         }
         #endregion

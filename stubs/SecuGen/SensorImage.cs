@@ -23,8 +23,15 @@ namespace SecuGen.FDxSDKPro.Windows
             try
             {
                 byte[] data = File.ReadAllBytes(path);
+                string ext = Path.GetExtension(path).ToLowerInvariant();
+                // A PNG or BMP still being written is left for later rather than handed to the decoder.
+                if ((ext == ".png" && (data.Length < 12 || Encoding.ASCII.GetString(data, data.Length - 8, 4) != "IEND"))
+                    || (ext == ".bmp" && (data.Length < 6 || BitConverter.ToInt32(data, 2) > data.Length)))
+                {
+                    return null;
+                }
                 int w, h;
-                byte[] grey = Path.GetExtension(path).ToLowerInvariant() == ".pgm"
+                byte[] grey = ext == ".pgm"
                     ? DecodePgm(data, out w, out h)
                     : DecodeBitmap(data, out w, out h);
                 return grey == null ? null : Scale(grey, w, h, FingerTemplate.Width, FingerTemplate.Height);

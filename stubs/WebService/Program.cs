@@ -18,7 +18,15 @@ namespace WebService
 
             using (var server = new Server(port, args[1]))
             {
-                server.Start();
+                try
+                {
+                    server.Start();
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("cannot start: " + e.Message);
+                    return 1;
+                }
                 Console.WriteLine("listening on http://127.0.0.1:{0}/ with data {1}", port, args[1]);
                 if (InteractiveForeground())
                 {

@@ -63,9 +63,17 @@ static int load_readers(void) {
     return nreaders;
 }
 
-static int find_reader(const char *name) {
-    for (int i = load_readers() - 1; i >= 0; i--) if (!strcmp(names[i], name)) return i;
-    return -1;
+static char seen[MAXR][256];                /* every reader named so far: the field state is by name */
+static int nseen;
+
+static int find_reader(const char *name) {  /* index of the reader's field state, -1 = not listed */
+    int listed = 0;
+    for (int i = load_readers() - 1; i >= 0; i--) if (!strcmp(names[i], name)) listed = 1;
+    if (!listed) return -1;
+    for (int i = 0; i < nseen; i++) if (!strcmp(seen[i], name)) return i;
+    if (nseen == MAXR) return -1;
+    strcpy(seen[nseen], name);
+    return nseen++;
 }
 
 static int card_uid(unsigned char uid[16]) {   /* length of the UID, 0 = no card */
@@ -236,9 +244,7 @@ u32 SCardControl(u32 h, u32 code, const unsigned char *in, u32 n, unsigned char 
             if (n == 4 && in[0] == 0xFF && in[1] == 0x68 && in[2] == 0x02 && in[3] <= 1) {
                 if (in[3] && !field_off[r]) field_gen[r]++;
                 field_off[r] = in[3];
-                load_readers();
-                fprintf(stderr, "winscard: RF field %s (%s)\n", in[3] ? "off" : "on",
-                        r < nreaders ? names[r] : "?");
+                fprintf(stderr, "winscard: RF field %s (%s)\n", in[3] ? "off" : "on", seen[r]);
             } else memcpy(out, bad, 2);
             *ret = 2;
             rc = 0;
