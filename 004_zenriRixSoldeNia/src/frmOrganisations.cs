@@ -119,6 +119,7 @@ namespace zenriRix.SoldeNia
             // lstOrganisations
             // 
             this.lstOrganisations.Dock = DockStyle.Fill;
+            this.lstOrganisations.IntegralHeight = false;
             this.lstOrganisations.Name = "lstOrganisations";
             this.lstOrganisations.TabIndex = 0;
             this.lstOrganisations.SelectedIndexChanged += new EventHandler(this.lstOrganisations_SelectedIndexChanged);
@@ -136,6 +137,7 @@ namespace zenriRix.SoldeNia
             // lstUnits
             // 
             this.lstUnits.Dock = DockStyle.Fill;
+            this.lstUnits.IntegralHeight = false;
             this.lstUnits.Name = "lstUnits";
             this.lstUnits.TabIndex = 0;
             this.lstUnits.SelectedIndexChanged += new EventHandler(this.lstUnits_SelectedIndexChanged);

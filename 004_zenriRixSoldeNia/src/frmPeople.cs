@@ -99,6 +99,7 @@ namespace zenriRix.SoldeNia
             // lstPeople
             // 
             this.lstPeople.Dock = DockStyle.Fill;
+            this.lstPeople.IntegralHeight = false;
             this.lstPeople.Name = "lstPeople";
             this.lstPeople.TabIndex = 0;
             this.lstPeople.SelectedIndexChanged += new EventHandler(this.lstPeople_SelectedIndexChanged);
