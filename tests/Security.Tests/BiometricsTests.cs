@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars.Docking2010;
 using DevExpress.XtraEditors;
@@ -70,15 +69,9 @@ namespace Security.Tests
             Ui.Until(() => lastScan.BackgroundImage != before);
         }
 
-        private void Click(string slot)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Control<PictureEdit>(slot), new object[] { EventArgs.Empty });
-        }
-
         private void Save()
         {
-            var panel = Control<WindowsUIButtonPanel>("windowsUIButtonPanel1");
-            panel.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+            Ui.Click(Control<WindowsUIButtonPanel>("windowsUIButtonPanel1").Controls.OfType<Button>().Single(b => b.Text == "Save"));
         }
 
         [Fact]
@@ -107,7 +100,7 @@ namespace Security.Tests
         public void ClickingASlotFreesIt()
         {
             Drop(Scratch.SamplePrint("finger_a1.png"));
-            Click("pbPrint1");
+            Ui.Click(Control<PictureEdit>("pbPrint1"));
             Assert.Equal(0, Score(1));
             Assert.Null(Control<PictureEdit>("pbPrint1").Image);
             Assert.Equal("Print Quality - N/A", Control<LabelControl>("lblPrint1").Text);
@@ -126,7 +119,7 @@ namespace Security.Tests
             Assert.Equal(new[] { "Those fingerprints don't seem to match." }, Ui.Dialogs);
 
             // The other finger's print is cleared and the second scan of the first finger fills its slot.
-            Click("pbPrint2");
+            Ui.Click(Control<PictureEdit>("pbPrint2"));
             Drop(Scratch.SamplePrint("finger_a2.png"));
             Ui.AnswerDialogs();
             Save();

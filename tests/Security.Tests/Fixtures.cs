@@ -155,6 +155,14 @@ namespace Security.Tests
             }
         }
 
+        /// <summary>
+        /// Clicks a control as a mouse click would, whether or not it is on screen.
+        /// </summary>
+        public static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
