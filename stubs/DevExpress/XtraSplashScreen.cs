@@ -30,8 +30,8 @@ namespace DevExpress.XtraSplashScreen
         }
 
         /// <summary>
-        /// Milliseconds the wait form stays on screen after CloseWaitForm. IsSplashFormVisible is
-        /// false at once.
+        /// Accepted and not used: the wait form closes at once, since under Mono a form closed
+        /// later, while a modal dialog is open, stays on screen.
         /// </summary>
         public int ClosingDelay { get; set; }
 
@@ -79,28 +79,14 @@ namespace DevExpress.XtraSplashScreen
         }
 
         /// <summary>
-        /// Closes the wait form, after ClosingDelay milliseconds when that is above 0.
+        /// Closes the wait form at once.
         /// </summary>
         public void CloseWaitForm()
         {
             WaitForm form = waitForm;
             waitForm = null;
-            if (form == null || form.IsDisposed)
-                return;
-            if (ClosingDelay <= 0)
-            {
+            if (form != null && !form.IsDisposed)
                 form.Close();
-                return;
-            }
-            Timer timer = new Timer { Interval = ClosingDelay };
-            timer.Tick += (s, e) =>
-            {
-                timer.Stop();
-                timer.Dispose();
-                if (!form.IsDisposed)
-                    form.Close();
-            };
-            timer.Start();
         }
 
         protected override void Dispose(bool disposing)

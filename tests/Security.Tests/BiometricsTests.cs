@@ -125,6 +125,7 @@ namespace Security.Tests
             Save();
             Assert.Equal(new[] { "That's it, fingerprints saved!" }, Ui.Dialogs);
             Assert.IsType<frmPeople>(Ui.Field<PanelControl>(main, "pnlContent").Controls[0]);
+            Assert.DoesNotContain(Application.OpenForms.OfType<WaitForm1>(), f => f.Visible);
 
             var stored = JObject.Parse(File.ReadAllText(server.DataFile))["people"].Single(p => (int)p["unitPersonId"] == person.unitPersonId);
             Assert.Equal(800, Convert.FromBase64String((string)stored["finger1"]).Length);
