@@ -91,11 +91,8 @@ namespace DevExpress.XtraSplashScreen
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && waitForm != null && !waitForm.IsDisposed)
-            {
-                waitForm.Close();
-                waitForm = null;
-            }
+            if (disposing)
+                CloseWaitForm();
             base.Dispose(disposing);
         }
     }
