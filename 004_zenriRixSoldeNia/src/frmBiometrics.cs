@@ -103,14 +103,21 @@ namespace zenriRix.SoldeNia
                     graph.DrawImage(bmp, 0, 0, target.Width, target.Height);
                 } //scales the scanned print to the size of the picture edit
 
+                Image replaced = setAsBackgroundImage ? target.BackgroundImage : target.Image;
                 if (setAsBackgroundImage)
                     target.BackgroundImage = bitmapToSet;
                 else
                     target.Image = bitmapToSet;
+                if (replaced != null)
+                    replaced.Dispose();
 
                 target.Refresh(); //refresh the image edit so the new image is rendered
             }
             catch (Exception e) { }
+            finally
+            {
+                bmp.Dispose();
+            }
         }
 
         private void InitBiometrics()
@@ -126,7 +133,7 @@ namespace zenriRix.SoldeNia
                 else
                     bioDevice.PrintCapturedEvent += new SecuDevice.PrintCapturedDelegate(bioDevice_PrintCapturedEvent);
             }
-            catch (Exception e) { }
+            catch (Exception e) { MessageBox.Show(e.Message); }
         }
 
         /// <summary>

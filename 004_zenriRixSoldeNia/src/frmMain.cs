@@ -124,6 +124,7 @@ namespace zenriRix.SoldeNia
                 };
                 linGrBrush.InterpolationColors = colBlend;
                 e.Graphics.FillRectangle(linGrBrush, control.ClientRectangle);
+                linGrBrush.Dispose();
             }
             catch (Exception)
             {

@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using zenriRix.CombAPI.Helpers;
 using zenriRix.SoldeNia;
+using zenriRix.SoldeNia.Helpers;
 
 namespace Security.Tests
 {
@@ -67,6 +68,14 @@ namespace Security.Tests
                 Assert.Equal(BCrypt.Net.BCrypt.HashPassword("secret", salt), (string)JObject.Parse(recorder.Bodies[1])["password"]);
                 Assert.Equal(username, (string)JObject.Parse(recorder.Bodies[1])["username"]);
             }
+        }
+
+        [Fact]
+        public void FirstTimePasswordCannotBeWorkedOutFromTheUsernameAndDate()
+        {
+            var password = LoginHelper.GenerateFirstTimeLogin("demo");
+            Assert.NotEqual(password, LoginHelper.GenerateFirstTimeLogin("demo"));
+            Assert.DoesNotContain(DateTime.Today.ToString("yyyyMMdd"), password);
         }
     }
 }

@@ -36,9 +36,9 @@ namespace zenriRix.SoldeNia.Helpers {
             try {
                 Directory.CreateDirectory(zenriRixFolder); // effectly creates the directory provided it doesn't exist already.. surely its by design no FileIO.OpenOrCreate();
                 string encryptedData = Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(data), entropy, DataProtectionScope.CurrentUser));
-                StreamWriter sw = new StreamWriter(localDataFile, true);
-                sw.WriteLine(encryptedData);
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(localDataFile, true)) {
+                    sw.WriteLine(encryptedData);
+                }
                 return true;
             } catch (Exception) {
                 return false;
@@ -55,11 +55,16 @@ namespace zenriRix.SoldeNia.Helpers {
             try {
                 List<string> data = new List<string>();
                 string line = "";
-                TextReader tr = new StreamReader(dataFilePath);
-                while ((line = tr.ReadLine()) != null && !string.IsNullOrEmpty(line)) {
-                    data.Add(Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(line), entropy, DataProtectionScope.CurrentUser)));
+                using (TextReader tr = new StreamReader(dataFilePath)) {
+                    while ((line = tr.ReadLine()) != null && !string.IsNullOrEmpty(line)) {
+                        // A line that can't be decoded or decrypted is skipped, and the others are kept.
+                        try {
+                            data.Add(Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(line), entropy, DataProtectionScope.CurrentUser)));
+                        } catch (FormatException) {
+                        } catch (CryptographicException) {
+                        }
+                    }
                 }
-                tr.Close();
                 return data;
             } catch (Exception) {
                 return null;

@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using DevOne.Security.Cryptography.BCrypt;
 
 namespace zenriRix.SoldeNia.Helpers {
@@ -12,7 +13,11 @@ namespace zenriRix.SoldeNia.Helpers {
         /// <returns>System.String.</returns>
         internal static string GenerateFirstTimeLogin(string username) {
             try {
-                return string.Format("{0}_{1}@temp", username, DateTime.Today.ToString("yyyyMMdd"));
+                byte[] random = new byte[12];
+                using (RandomNumberGenerator rng = RandomNumberGenerator.Create()) {
+                    rng.GetBytes(random);
+                }
+                return string.Format("{0}_{1}@temp", username, Convert.ToBase64String(random));
             } catch (Exception) {
                 return "";
             }
