@@ -173,8 +173,8 @@ namespace ralveRo2_lib {
 
     private bool _smartCardReaderConnected;     //Connect Status.
     private string _smartCardReaderName;        //Card Reader Name.
-    private uint _hContext;
-    private uint _hCard;
+    private IntPtr _hContext;
+    private IntPtr _hCard;
     private bool _smartCardConnected;           //Card Status.
     private uint _lastError;
     private string _lastErrorMessage;
@@ -187,50 +187,50 @@ namespace ralveRo2_lib {
     [DllImport("winscard.dll", EntryPoint = "SCardEstablishContext", SetLastError = true)]
 
     //SCardEstablishContext(DWORD dwScope, LPCVOID pvReserved1, LPCVOID pvReserved2, LPSCARDCONTEXT phContext )
-    internal static extern uint SCardEstablishContext(uint dwScope, uint pvReserved1, uint pvReserved2,
-                                                    ref uint phContext);
+    internal static extern uint SCardEstablishContext(uint dwScope, IntPtr pvReserved1, IntPtr pvReserved2,
+                                                    ref IntPtr phContext);
 
     [DllImport("winscard.dll", EntryPoint = "SCardReleaseContext")]
 
     // SCardReleaseContext(SCARDCONTEXT hContext ); .- Close the Context.
-    private static extern uint SCardReleaseContext(int hContext);
+    private static extern uint SCardReleaseContext(IntPtr hContext);
 
     [DllImport("winscard.dll", EntryPoint = "SCardListReaders", SetLastError = true)]
     //Get the Readers.
     //SCardListReaders(SCARDCONTEXT hContext, LPCTSTR mszGroups, LPTSTR mszReaders, LPSCARDCONTEXT pcchReaders );
-    internal static extern uint SCardListReaders(uint hContext,
+    internal static extern uint SCardListReaders(IntPtr hContext,
                                                [MarshalAs(UnmanagedType.LPTStr)] string mszGroups,
                                                IntPtr mszReaders, out uint pcchReaders);
 
     [DllImport("winscard.dll", EntryPoint = "SCardConnect", CharSet = CharSet.Auto, SetLastError = true)]
     //Connect to a smart card.
-    internal static extern uint SCardConnect(uint hContext,
+    internal static extern uint SCardConnect(IntPtr hContext,
                                            [MarshalAs(UnmanagedType.LPTStr)] string szReader,
-                                           uint dwShareMode, uint dwPreferredProtocols, out uint phCard,
+                                           uint dwShareMode, uint dwPreferredProtocols, out IntPtr phCard,
                                            out uint pdwActiveProtocol);
 
     [DllImport("winscard.dll", EntryPoint = "SCardIsValidContext", SetLastError = true)]
 
     // SCardIsValidContext (SCARDCONTEXT hContext );  .- Check the Context.
-    internal static extern uint SCardIsValidContext(uint hContext);
+    internal static extern uint SCardIsValidContext(IntPtr hContext);
 
     [DllImport("winscard.dll", EntryPoint = "SCardControl", SetLastError = true)]
 
     //SCardControl(SCARDHANDLE hCard, DWORD dwControlCode, LPCVOID lpInBuffer, DWORD nInBufferSize, LPVOID lpOutBuffer,  //DWORD nOutBufferSize, LPDWORD lpBytesReturned); .- Control the Reader.
-    internal static extern uint SCardControl(uint hCard, uint dwControlCode, byte[] lpInBuffer, uint nInBufferSize,
+    internal static extern uint SCardControl(IntPtr hCard, uint dwControlCode, byte[] lpInBuffer, uint nInBufferSize,
                                            [In, Out] byte[] lpOutBuffer, uint nOutBufferSize, out uint lpBytesReturned);
 
     [DllImport("winscard.dll", EntryPoint = "SCardGetAttrib", SetLastError = true)]
 
     //SCardGetAttrib(SCARDHANDLE hCard, DWORD dwAttribId, LPBYTE pbAttr,  LPDWORD pcbAttrLen);  .- Get the Attribute of the Reader.
-    internal static extern uint SCardGetAttrib(uint hCard, uint dwAttribId,
+    internal static extern uint SCardGetAttrib(IntPtr hCard, uint dwAttribId,
                                              [Out] byte[] pbAttr, out uint pcbAttrLen);
 
     [DllImport("winscard.dll", EntryPoint = "SCardTransmit", SetLastError = true)]
 
     //SCardTransmit(SCARDHANDLE hCard,  LPCSCARD_IO_REQUEST pioSendPci,  LPCBYTE pbSendBuffer, DWORD cbSendLength,
     //LPSCARD_IO_REQUEST pioRecvPci,  LPBYTE pbRecvBuffer, LPDWORD pcbRecvLength); .- Send Application Data Unit (APDU).
-    internal static extern uint SCardTransmit(uint hCard,
+    internal static extern uint SCardTransmit(IntPtr hCard,
                                             [In] ref SCard_IO_Request pioSendPci,
                                             byte[] pbSendBuffer, uint cbSendLength,
                                             IntPtr pioRecvPci,
@@ -245,12 +245,12 @@ namespace ralveRo2_lib {
     [DllImport("winscard.dll", EntryPoint = "SCardDisconnect")]
 
     //SCardDisconnect(SCARDHANDLE hCard, DWORD dwDisposition).- Disconnect to a Smart Card.
-    private static extern uint SCardDisconnect(uint hCard, uint dwDisposition);
+    private static extern uint SCardDisconnect(IntPtr hCard, uint dwDisposition);
 
     [DllImport("scardsyn.dll", EntryPoint = "SCardCLICCTransmit")]
 
     //SCardCLICCTransmit(SCARDHANDLE hCard, LPCBYTE SendBuff, int SendBuffLen,LPBYTE RecvBuff, out int RecvBuffLen);
-    internal static extern uint SCardCLICCTransmit(uint hCard, byte[] SendBuff, uint SendBuffLen,
+    internal static extern uint SCardCLICCTransmit(IntPtr hCard, byte[] SendBuff, uint SendBuffLen,
                                                  [Out] byte[] RecvBuff, out uint RecvBuffLen);
     #endregion
 
@@ -298,8 +298,15 @@ namespace ralveRo2_lib {
       _lastErrorMessage = string.Empty;
       _lastError = 0;
       _activeProtocol = 0;
-      _hContext = 0;
-      _hCard = 0;
+      _hContext = IntPtr.Zero;
+      _hCard = IntPtr.Zero;
+    }
+
+    // The context of the last FindCardReader call is released with the object.
+    ~PCSC()
+    {
+      if (_hContext != IntPtr.Zero)
+        SCardReleaseContext(_hContext);
     }
 
     #endregion
@@ -320,8 +327,15 @@ namespace ralveRo2_lib {
       try
       {
         // The context handle is written into _hContext, and every later SCardConnect call uses it.
-        // Each call to this method establishes a new context into the same field.
-        _lastError = SCardEstablishContext(hContext, 0, 0, ref _hContext);
+        // Each call to this method establishes a new context into the same field, so the context
+        // of an earlier call is released first, and with it any card handle opened under it.
+        if (_hContext != IntPtr.Zero)
+        {
+          SCardReleaseContext(_hContext);
+          _hCard = IntPtr.Zero;
+          _smartCardConnected = false;
+        }
+        _lastError = SCardEstablishContext(hContext, IntPtr.Zero, IntPtr.Zero, ref _hContext);
         if (_lastError == 0)
         {
           _lastError = 0;
@@ -467,6 +481,10 @@ namespace ralveRo2_lib {
 
       try
       {
+        // A card handle still open from an earlier call is closed before it is replaced.
+        if (_hCard != IntPtr.Zero)
+          DisconnectCard();
+
         //Smart Card Connected to CardReader must be present. ISO 7816.
         _lastError = SCardConnect(_hContext, _smartCardReaderName, dwShareMode, dwPreferredProtocols,
                                  out _hCard, out _activeProtocol);
@@ -478,12 +496,17 @@ namespace ralveRo2_lib {
 
           // Reading the ATR only confirms that a card answers. The attribute bytes are thrown
           // away, and the card counts as connected only when both the connect and this read
-          // succeed.
+          // succeed; otherwise the handle is closed again.
           _lastError = SCardGetAttrib(_hCard, SCARD_ATTR_ATR_STRING, responseData, out recvLength);
 
           if (_lastError == 0)
           {
             _smartCardConnected = true;
+          }
+          else
+          {
+            SCardDisconnect(_hCard, SCARD_LEAVE_CARD);
+            _hCard = IntPtr.Zero;
           }
         }
       }
@@ -503,7 +526,7 @@ namespace ralveRo2_lib {
 
       // A zero _hCard means no card is open, whether FindCard has not run yet, or DisconnectCard
       // or RFModulation has cleared it.
-      if (!_smartCardReaderConnected || _hCard == 0)
+      if (!_smartCardReaderConnected || _hCard == IntPtr.Zero)
       {
         _lastError = OKERR_NO_CARD_READER;
         return null;
@@ -541,7 +564,7 @@ namespace ralveRo2_lib {
       try
       {
         //Disconnect from card.
-        if (_hCard != 0)
+        if (_hCard != IntPtr.Zero)
         {
             // DisconnectCard unpowers the card. If it fails, _hCard stays set, and the method
             // gives up before trying the direct connection.
@@ -555,7 +578,7 @@ namespace ralveRo2_lib {
         _lastError = SCardConnect(_hContext, _smartCardReaderName, dwShareMode, dwPrefProt,
                                  out _hCard, out _activeProtocol);
 
-        if (_lastError == 0 && _hCard != 0)
+        if (_lastError == 0 && _hCard != IntPtr.Zero)
         {
           //Code Control.
           byte[] recvBuffer = new byte[64];
@@ -593,13 +616,14 @@ namespace ralveRo2_lib {
       finally
       {
         //Disconnect from card.
-        if (_hCard != 0)
+        if (_hCard != IntPtr.Zero)
         {
           // This always runs, so after RFModulation returns no card handle is open. A caller must
           // call FindCard again before GetCardAttribute or SendAPDU. The disconnect result also
           // replaces _lastError, including any code set by the control call or by an exception.
           _lastError = SCardDisconnect(_hCard, SCARD_LEAVE_CARD);
-          _hCard = 0;
+          _hCard = IntPtr.Zero;
+          _smartCardConnected = false;
         }
       }
       return false;
@@ -628,7 +652,10 @@ namespace ralveRo2_lib {
         if (_lastError != 0)
           return false;
         else
-          _hCard = 0;
+        {
+          _hCard = IntPtr.Zero;
+          _smartCardConnected = false;
+        }
    
       return true;
     }
