@@ -6,8 +6,8 @@ using System.Windows.Forms;
 namespace meldaRen
 {
     /// <summary>
-    /// Thin wrapper over PC/SC (winscard.dll). It handles one reader per instance, and the context
-    /// is never released.
+    /// Thin wrapper over PC/SC (winscard.dll). It handles one reader per instance, and holds one
+    /// context at a time, released by the next FindCardReader call or with the instance.
     /// </summary>
     internal class SmartCardReader
     {
@@ -200,37 +200,37 @@ namespace meldaRen
         internal static extern Int32 SCardEstablishContext(UInt32 dwScope, IntPtr pvReserved1, IntPtr pvReserved2, IntPtr phContext);
 
         [DllImport("winscard.dll", EntryPoint = "SCardReleaseContext")]
-        private static extern Int32 SCardReleaseContext(Int32 hContext);
+        private static extern Int32 SCardReleaseContext(IntPtr hContext);
 
         [DllImport("winscard.dll", EntryPoint = "SCardListReaders", SetLastError = true)]
-        internal static extern Int32 SCardListReaders(UInt32 hContext, [MarshalAs(UnmanagedType.LPTStr)] String mszGroups, IntPtr mszReaders, out UInt32 pcchReaders);
+        internal static extern Int32 SCardListReaders(IntPtr hContext, [MarshalAs(UnmanagedType.LPTStr)] String mszGroups, IntPtr mszReaders, out UInt32 pcchReaders);
 
         /// <summary>
         /// CharSet.Auto sends the reader name as a wide string on Windows, even though
         /// FindCardReader decodes the list as bytes.
         /// </summary>
         [DllImport("winscard.dll", CharSet = CharSet.Auto, EntryPoint = "SCardConnect", SetLastError = true)]
-        internal static extern Int32 SCardConnect(UInt32 hContext, [MarshalAs(UnmanagedType.LPTStr)] String szReader, UInt32 dwShareMode, UInt32 dwPreferredProtocols, IntPtr phCard, IntPtr pdwActiveProtocol);
+        internal static extern Int32 SCardConnect(IntPtr hContext, [MarshalAs(UnmanagedType.LPTStr)] String szReader, UInt32 dwShareMode, UInt32 dwPreferredProtocols, IntPtr phCard, IntPtr pdwActiveProtocol);
 
         [DllImport("winscard.dll", EntryPoint = "SCardGetAttrib", SetLastError = true)]
-        internal static extern Int32 SCardGetAttrib(UInt32 hCard, UInt32 dwAttribId, Byte[] pbAttr, out UInt32 pcbAttrLen);
+        internal static extern Int32 SCardGetAttrib(IntPtr hCard, UInt32 dwAttribId, Byte[] pbAttr, out UInt32 pcbAttrLen);
 
         [DllImport("winscard.dll", EntryPoint = "SCardTransmit", SetLastError = true)]
-        internal static extern Int32 SCardTransmit(UInt32 hCard, ref SCard_IO_Request pioSendPci, Byte[] pbSendBuffer, UInt32 cbSendLength,
+        internal static extern Int32 SCardTransmit(IntPtr hCard, ref SCard_IO_Request pioSendPci, Byte[] pbSendBuffer, UInt32 cbSendLength,
             IntPtr pioRecvPci, Byte[] pbRecvBuffer, out UInt32 pcbRecvLength);
 
         [DllImport("winscard.dll", EntryPoint = "SCardBeginTransaction")]
         private static extern Int32 SCardBeginTransaction(IntPtr hCard);
 
         [DllImport("winscard.dll", EntryPoint = "SCardDisconnect")]
-        private static extern Int32 SCardDisconnect(Int32 hCard, Int32 dwDisposition);
+        private static extern Int32 SCardDisconnect(IntPtr hCard, Int32 dwDisposition);
 
         /// <summary>
         /// Import from a separate vendor library rather than winscard. Loading happens only when
         /// the method is first called.
         /// </summary>
         [DllImport("scardsyn.dll", EntryPoint = "SCardCLICCTransmit")]
-        internal static extern Int32 SCardCLICCTransmit(UInt32 hCard, byte[] SendBuff, UInt32 SendBuffLen,
+        internal static extern Int32 SCardCLICCTransmit(IntPtr hCard, byte[] SendBuff, UInt32 SendBuffLen,
       [Out]
       byte[] RecvBuff, out UInt32 RecvBuffLen);
 
@@ -309,13 +309,13 @@ namespace meldaRen
         /// </summary>
         private byte[] zenriRixDerivedKey = null;
 
-        private UInt32 hContext;
+        private IntPtr hContext;
         /// <summary>
         /// Separate from cardreaderDetected. Only cardreaderDetected is updated by FindCardReader.
         /// </summary>
         public bool readerFound = false;
 
-        private UInt32 hCard;
+        private IntPtr hCard;
         private UInt32 dwActiveProtocol;
 
 
@@ -373,6 +373,12 @@ namespace meldaRen
             }
         }
 
+        ~SmartCardReader()
+        {
+            if (hContext != IntPtr.Zero)
+                SCardReleaseContext(hContext);
+        }
+
         /// <summary>
         /// Opens a user-scope PC/SC context, lists the readers and remembers the first one. Returns
         /// true only if at least one reader name was parsed. The context handle is kept in hContext
@@ -390,11 +396,12 @@ namespace meldaRen
             // an earlier call found one.
             cardreaderDetected = false;
 
+            if (hContext != IntPtr.Zero)
+                SCardReleaseContext(hContext);
             if (SCardEstablishContext((UInt32)_scope, System.IntPtr.Zero, System.IntPtr.Zero, _hContext) == 0)
             {
-                // The handle is read back as 32 bits to match the UInt32 field and the UInt32
-                // handle parameters used by the imports.
-                this.hContext = (UInt32)Marshal.ReadInt32(_hContext);
+                // The handle is pointer-sized, as are the field and the imports' handle parameters.
+                this.hContext = Marshal.ReadIntPtr(_hContext);
 
                 String[] readerList = null;
                 UInt32 readerListLength = 0;
@@ -503,7 +510,7 @@ namespace meldaRen
                     byte[] _atr = new byte[100];
                     UInt32 _atrLength = (uint)_atr.Length;
 
-                    hCard = (UInt32)Marshal.ReadInt32(_hCard);
+                    hCard = Marshal.ReadIntPtr(_hCard);
                     dwActiveProtocol = (UInt32)Marshal.ReadInt32(_dwActiveProtocol);
 
                     // The ATR is read only as a check that the card answers. Its bytes are not
@@ -519,11 +526,13 @@ namespace meldaRen
                         ioReq.m_dwProtocol = dwActiveProtocol;
                         // Eight bytes is the size of the two 32-bit fields of the request header.
                         ioReq.m_cbPciLength = 8;
+                        // Only a reply ending in the success status 90 00 after a serial of at
+                        // least four bytes is read.
                         if (SCardTransmit(hCard, ref ioReq, transmitData, (UInt32)transmitData.Length,
-                            IntPtr.Zero, receiveData, out receiveLength) == 0)
+                            IntPtr.Zero, receiveData, out receiveLength) == 0 && receiveLength >= 6
+                            && receiveData[receiveLength - 2] == 0x90 && receiveData[receiveLength - 1] == 0x00)
                         {
-                            // Drops the two trailing status bytes. This assumes at least two bytes
-                            // came back; a shorter reply makes the unsigned length wrap around.
+                            // Drops the two trailing status bytes.
                             byte[] serial = new byte[receiveLength - 2];
                             Array.Copy(receiveData, serial, receiveLength - 2);
                             // The serial is reversed so that BitConverter, on a little-endian
@@ -533,8 +542,8 @@ namespace meldaRen
 
                             ulong lreturn;
 
-                            // BitConverter.ToUInt32 needs four bytes, so a serial shorter than 4
-                            // bytes throws. It reads unsigned, so C3 B2 A1 84 gives 3283263876.
+                            // BitConverter.ToUInt32 reads the four bytes unsigned, so C3 B2 A1 84
+                            // gives 3283263876.
                             if (serial.Length <= 4)
                                 lreturn = BitConverter.ToUInt32(serial, 0);
                             else
@@ -547,11 +556,15 @@ namespace meldaRen
                                 lreturn = BitConverter.ToUInt64(padded, 0);
                             }
 
-                            // The successful return leaves through here. It skips the frees below
-                            // and does not disconnect the card handle.
+                            // The successful return leaves through here, so it disconnects the card
+                            // and frees the buffers itself.
+                            SCardDisconnect(hCard, SCARD_LEAVE_CARD);
+                            Marshal.FreeHGlobal(_hCard);
+                            Marshal.FreeHGlobal(_dwActiveProtocol);
                             return lreturn.ToString();
                         }
                     }
+                    SCardDisconnect(hCard, SCARD_LEAVE_CARD);
                 }
 
                 Marshal.FreeHGlobal(_hCard);

@@ -11,7 +11,8 @@
  * reader's field is off no card answers there; a shared handle opened before the field went off
  * stays dead (SCARD_W_REMOVED_CARD).
  *
- * Windows ABI as the callers declare it: handles, lengths and protocols are 32 bits; strings are
+ * Windows ABI: handles are pointer-sized (SCARDCONTEXT and SCARDHANDLE are ULONG_PTR), each the
+ * address of its slot here; lengths and protocols are 32 bits (DWORD); strings are
  * single-byte (Mono 6.8 on Linux marshals LPTStr with CharSet.Auto as UTF-8 char*). The length
  * slots are in/out as on Windows (the callers' `out uint` arrive holding the buffer size).
  * Answers: SCardTransmit FF CA 00 00 Le (Get Data, UID) -> UID 90 00 (6C nn if Le is too short),
@@ -25,7 +26,8 @@
 #include <string.h>
 
 typedef uint32_t u32;
-enum { MAXR = 16, MAXH = 1024, CARD_BASE = 0x10000, PROTO_T1 = 2, SHARE_DIRECT = 3,
+typedef uintptr_t hnd;
+enum { MAXR = 16, MAXH = 1024, PROTO_T1 = 2, SHARE_DIRECT = 3,
        ATTR_ATR = 0x90303, IOCTL_ESCAPE = 0x3136B0 };
 #define E_INVALID_HANDLE      0x80100003u
 #define E_INVALID_PARAMETER   0x80100004u
@@ -44,8 +46,8 @@ static char names[MAXR][256];
 static int nreaders;
 static unsigned char field_off[MAXR];
 static u32 field_gen[MAXR];                 /* bumped when a field goes off: old card sessions die */
-static unsigned char ctx_live[MAXH];        /* context handle = index + 1 */
-static struct { u32 ctx, share, proto, gen; int reader; } cards[MAXH]; /* handle = CARD_BASE+i+1 */
+static unsigned char ctx_live[MAXH];        /* context handle = &ctx_live[i] */
+static struct { hnd ctx; u32 share, proto, gen; int reader; } cards[MAXH]; /* handle = &cards[i] */
 
 static int load_readers(void) {
     const char *s = getenv("WINSCARD_READERS");
@@ -88,10 +90,10 @@ static int card_uid(unsigned char uid[16]) {   /* length of the UID, 0 = no card
     return hi < 0 ? n : 0;
 }
 
-static int ctx_ok(u32 c) { return c >= 1 && c <= MAXH && ctx_live[c - 1]; }
-static int card_slot(u32 h) {
-    u32 i = h - CARD_BASE - 1;
-    return h > CARD_BASE && i < MAXH && cards[i].ctx ? (int)i : -1;
+static int ctx_ok(hnd c) { hnd i = c - (hnd)ctx_live; return i < MAXH && ctx_live[i]; }
+static int card_slot(hnd h) {
+    hnd i = (h - (hnd)cards) / sizeof cards[0];
+    return i < MAXH && h == (hnd)&cards[i] && cards[i].ctx ? (int)i : -1;
 }
 
 /* Is the card reachable through handle k? Fills uid/len. */
@@ -115,32 +117,32 @@ static u32 put(void *dst, u32 *plen, const void *src, u32 n) {
 
 #define LOCKED(...) do { pthread_mutex_lock(&mu); __VA_ARGS__; pthread_mutex_unlock(&mu); } while (0)
 
-u32 SCardEstablishContext(u32 scope, const void *r1, const void *r2, u32 *ph) {
+u32 SCardEstablishContext(u32 scope, const void *r1, const void *r2, hnd *ph) {
     u32 rc = E_NO_MEMORY;
     (void)r1; (void)r2;
     if (scope > 2) return E_INVALID_VALUE;
     if (!ph) return E_INVALID_PARAMETER;
-    LOCKED(for (int i = 0; i < MAXH; i++) if (!ctx_live[i]) { ctx_live[i] = 1; *ph = (u32)i + 1; rc = 0; break; });
+    LOCKED(for (int i = 0; i < MAXH; i++) if (!ctx_live[i]) { ctx_live[i] = 1; *ph = (hnd)&ctx_live[i]; rc = 0; break; });
     return rc;
 }
 
-u32 SCardReleaseContext(u32 ctx) {
+u32 SCardReleaseContext(hnd ctx) {
     u32 rc = E_INVALID_HANDLE;
     LOCKED(if (ctx_ok(ctx)) {
-        ctx_live[ctx - 1] = 0;
+        ctx_live[ctx - (hnd)ctx_live] = 0;
         for (int i = 0; i < MAXH; i++) if (cards[i].ctx == ctx) cards[i].ctx = 0;
         rc = 0;
     });
     return rc;
 }
 
-u32 SCardIsValidContext(u32 ctx) {
+u32 SCardIsValidContext(hnd ctx) {
     u32 rc;
     LOCKED(rc = ctx_ok(ctx) ? 0 : E_INVALID_HANDLE);
     return rc;
 }
 
-u32 SCardListReaders(u32 ctx, const char *groups, char *buf, u32 *pcch) {
+u32 SCardListReaders(hnd ctx, const char *groups, char *buf, u32 *pcch) {
     char list[MAXR * 256 + 1];
     u32 rc, n = 0;
     (void)groups;
@@ -155,7 +157,7 @@ u32 SCardListReaders(u32 ctx, const char *groups, char *buf, u32 *pcch) {
     return rc;
 }
 
-u32 SCardConnect(u32 ctx, const char *reader, u32 share, u32 pref, u32 *ph, u32 *pproto) {
+u32 SCardConnect(hnd ctx, const char *reader, u32 share, u32 pref, hnd *ph, u32 *pproto) {
     unsigned char uid[16];
     u32 rc = E_NO_MEMORY;
     int r;
@@ -170,13 +172,13 @@ u32 SCardConnect(u32 ctx, const char *reader, u32 share, u32 pref, u32 *ph, u32 
         else for (int i = 0; i < MAXH; i++) if (!cards[i].ctx) {
             cards[i].ctx = ctx; cards[i].share = share; cards[i].reader = r; cards[i].gen = field_gen[r];
             cards[i].proto = present && (pref & PROTO_T1) ? PROTO_T1 : 0;
-            *ph = CARD_BASE + (u32)i + 1; *pproto = cards[i].proto; rc = 0;
+            *ph = (hnd)&cards[i]; *pproto = cards[i].proto; rc = 0;
             break;
         });
     return rc;
 }
 
-u32 SCardDisconnect(u32 h, u32 disposition) {
+u32 SCardDisconnect(hnd h, u32 disposition) {
     u32 rc = E_INVALID_HANDLE;
     int k;
     LOCKED(if ((k = card_slot(h)) >= 0) {
@@ -185,13 +187,13 @@ u32 SCardDisconnect(u32 h, u32 disposition) {
     return rc;
 }
 
-u32 SCardBeginTransaction(uintptr_t h) {
+u32 SCardBeginTransaction(hnd h) {
     u32 rc;
-    LOCKED(rc = card_slot((u32)h) >= 0 ? 0 : E_INVALID_HANDLE);
+    LOCKED(rc = card_slot(h) >= 0 ? 0 : E_INVALID_HANDLE);
     return rc;
 }
 
-u32 SCardGetAttrib(u32 h, u32 attr, unsigned char *buf, u32 *plen) {
+u32 SCardGetAttrib(hnd h, u32 attr, unsigned char *buf, u32 *plen) {
     unsigned char uid[16], atr[20] = { 0x3B, 0x8F, 0x80, 0x01, 0x80, 0x4F, 0x0C, 0xA0, 0x00, 0x00,
                                        0x03, 0x06, 0x03, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
     u32 rc, len;
@@ -207,7 +209,7 @@ u32 SCardGetAttrib(u32 h, u32 attr, unsigned char *buf, u32 *plen) {
     return rc;
 }
 
-u32 SCardTransmit(u32 h, const u32 *send_pci, const unsigned char *cmd, u32 n, void *recv_pci,
+u32 SCardTransmit(hnd h, const u32 *send_pci, const unsigned char *cmd, u32 n, void *recv_pci,
                   unsigned char *out, u32 *plen) {
     unsigned char uid[16], resp[18] = { 0x6D, 0x00 };
     u32 rc, len, m = 2;
@@ -229,7 +231,7 @@ u32 SCardTransmit(u32 h, const u32 *send_pci, const unsigned char *cmd, u32 n, v
     return rc;
 }
 
-u32 SCardControl(u32 h, u32 code, const unsigned char *in, u32 n, unsigned char *out, u32 cap, u32 *ret) {
+u32 SCardControl(hnd h, u32 code, const unsigned char *in, u32 n, unsigned char *out, u32 cap, u32 *ret) {
     static const unsigned char ok[2] = { 0x90, 0x00 }, bad[2] = { 0x6D, 0x00 };
     u32 rc;
     int k;

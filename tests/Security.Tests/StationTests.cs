@@ -38,9 +38,22 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void EveryReadReleasesTheCard()
+        {
+            Environment.SetEnvironmentVariable("WINSCARD_CARD_UID", "C3B2A184");
+            var station = new ralveRo2Enterprise();
+            Assert.True(station.Connect());
+            // The reader service holds at most 1024 card connections at once.
+            for (int i = 0; i < 1100; i++)
+                Assert.Equal("3283263876", station.ReadCardData());
+        }
+
+        [Fact]
         public void NoCardOrNoReaderGivesNothing()
         {
             Assert.Equal("", ReadCard(null));
+            // A serial shorter than four bytes is not read.
+            Assert.Equal("", ReadCard("A1B2"));
 
             Environment.SetEnvironmentVariable("WINSCARD_READERS", null);
             var station = new ralveRo2Enterprise();
