@@ -56,6 +56,7 @@ namespace zenriRix.CombAPI
                 }
                 else
                 {
+                    httpResponse?.Close();
                     return null;
                 }
             }

@@ -78,6 +78,7 @@ namespace zenriRix.CombAPI
                 }
                 else
                 {
+                    httpResponse?.Close();
                     return null;
                 }                
             }

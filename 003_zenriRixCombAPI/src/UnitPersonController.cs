@@ -75,6 +75,7 @@ namespace zenriRix.CombAPI
                 }
                 else
                 {
+                    httpResponse?.Close();
                     return null;
                 }
 

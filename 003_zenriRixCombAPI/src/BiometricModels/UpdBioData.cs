@@ -48,12 +48,12 @@ namespace zenriRix.CombAPI.BiometricModels
 
                 bool result = false;
 
-                // Another 2xx status leaves result false and the response unclosed.
+                // Another 2xx status leaves result false. The response is closed either way.
                 if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.OK)
                 {
                     result = true;
-                    httpResponse.Close();
                 }
+                httpResponse?.Close();
                 return result;
             }
             catch (Exception)
