@@ -332,6 +332,7 @@ namespace ralveRo2_lib {
         if (_hContext != IntPtr.Zero)
         {
           SCardReleaseContext(_hContext);
+          _hContext = IntPtr.Zero;
           _hCard = IntPtr.Zero;
           _smartCardConnected = false;
         }

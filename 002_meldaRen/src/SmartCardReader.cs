@@ -397,7 +397,10 @@ namespace meldaRen
             cardreaderDetected = false;
 
             if (hContext != IntPtr.Zero)
+            {
                 SCardReleaseContext(hContext);
+                hContext = IntPtr.Zero;
+            }
             if (SCardEstablishContext((UInt32)_scope, System.IntPtr.Zero, System.IntPtr.Zero, _hContext) == 0)
             {
                 // The handle is pointer-sized, as are the field and the imports' handle parameters.
