@@ -13,4 +13,4 @@ data=/tmp/security-data.json
 mono stubs/WebService/bin/Debug/WebService.exe 5080 "$data" &
 server=$!
 trap 'kill $server' EXIT
-mono 004_zenriRixSoldeNia/bin/Debug/zenriRix.SoldeNia.exe
+mono zenriRixSoldeNia/bin/Debug/zenriRix.SoldeNia.exe

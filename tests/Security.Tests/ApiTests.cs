@@ -9,7 +9,7 @@ using zenriRix.CombAPI.Helpers;
 namespace Security.Tests
 {
     /// <summary>
-    /// The web service client (003) against the web service stand-in on 127.0.0.1.
+    /// The web service client (zenriRixCombAPI) against the web service stand-in on 127.0.0.1.
     /// </summary>
     public class ApiTests : IClassFixture<WebServiceFixture>
     {

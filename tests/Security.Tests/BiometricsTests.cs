@@ -15,7 +15,7 @@ using zenriRix.SoldeNia.Helpers;
 namespace Security.Tests
 {
     /// <summary>
-    /// The fingerprint screen (004 frmBiometrics) over the sensor stand-in: each print dropped
+    /// The fingerprint screen (frmBiometrics) over the sensor stand-in: each print dropped
     /// into the sensor folder arrives through the device's window message.
     /// </summary>
     public class BiometricsTests : IClassFixture<WebServiceFixture>, IDisposable

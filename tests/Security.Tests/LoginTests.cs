@@ -10,7 +10,7 @@ using zenriRix.SoldeNia.Helpers;
 namespace Security.Tests
 {
     /// <summary>
-    /// The login dialog (004 frmLogin) as its user drives it.
+    /// The login dialog (frmLogin) as its user drives it.
     /// </summary>
     public class LoginTests : IClassFixture<WebServiceFixture>
     {

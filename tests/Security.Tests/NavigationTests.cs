@@ -8,7 +8,7 @@ using zenriRix.SoldeNia;
 namespace Security.Tests
 {
     /// <summary>
-    /// After login: organisations, their units, a unit's people, and back (004 frmOrganisations,
+    /// After login: organisations, their units, a unit's people, and back (frmOrganisations,
     /// frmPeople hosted in frmMain).
     /// </summary>
     public class NavigationTests : IClassFixture<WebServiceFixture>

@@ -6,8 +6,8 @@ using Xunit;
 namespace Security.Tests
 {
     /// <summary>
-    /// The station library (002) and the reader's RF control (001) over the winscard and pin
-    /// stand-ins.
+    /// The station library (meldaRen) and the reader's RF control (ralveRo2lib) over the winscard
+    /// and pin stand-ins.
     /// </summary>
     public class StationTests : IDisposable
     {
