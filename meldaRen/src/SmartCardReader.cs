@@ -68,7 +68,7 @@ namespace meldaRen
         private const UInt32 OKERRscard__E_INVALID_PARAMETER = 0x80100004;  // One or more of the supplied parameters could not be properly interpreted.
         private const UInt32 OKERRscard__E_INVALID_TARGET = 0x80100005;  // Registry startup information is missing or invalid.
         private const UInt32 OKERRscard__E_NO_MEMORY = 0x80100006;  // Not enough memory available to complete this command.
-        private const UInt32 OKERRscard__F_WAITED_TOO_Integer = 0x80100007;  // An internal consistency timer has expired.
+        private const UInt32 OKERRscard__F_WAITED_TOO_LONG = 0x80100007;  // An internal consistency timer has expired.
         private const UInt32 OKERRscard__E_INSUFFICIENT_BUFFER = 0x80100008;  // The data buffer to receive returned data is too small for the returned data.
         private const UInt32 OKERRscard__E_UNKNOWN_READER = 0x80100009;  // The specified reader name is not recognized.
         private const UInt32 OKERRscard__E_TIMEOUT = 0x8010000A;  // The user-specified timeout value has expired.
@@ -143,7 +143,7 @@ namespace meldaRen
         private const UInt32 OKERR_PW_WRONG = 0x81100001;
         private const UInt32 OKERR_PW_LOCKED = 0x81100002;
         private const UInt32 OKERR_PW_TOO_SHORT = 0x81100003;
-        private const UInt32 OKERR_PW_TOO_Integer = 0x81100004;
+        private const UInt32 OKERR_PW_TOO_LONG = 0x81100004;
         private const UInt32 OKERR_PW_NOT_LOCKED = 0x81100005;
         private const UInt32 OKERR_ITEM_NOT_FOUND = 0x81200000;
         private const UInt32 OKERR_ITEMS_LEFT = 0x81200001;

@@ -44,7 +44,7 @@ namespace ralveRo2_lib {
     private const UInt32 OKERRscard__E_INVALID_PARAMETER          = 0x80100004;
     private const UInt32 OKERRscard__E_INVALID_TARGET             = 0x80100005;
     private const UInt32 OKERRscard__E_NO_MEMORY                  = 0x80100006;
-    private const UInt32 OKERRscard__F_WAITED_TOO_Integer                = 0x80100007;
+    private const UInt32 OKERRscard__F_WAITED_TOO_LONG            = 0x80100007;
     private const UInt32 OKERRscard__E_INSUFFICIENT_BUFFER        = 0x80100008;
     private const UInt32 OKERRscard__E_UNKNOWN_READER             = 0x80100009;
     private const UInt32 OKERRscard__E_TIMEOUT                    = 0x8010000A;
@@ -119,7 +119,7 @@ namespace ralveRo2_lib {
     private const UInt32 OKERR_PW_WRONG                           = 0x81100001;
     private const UInt32 OKERR_PW_LOCKED                          = 0x81100002;
     private const UInt32 OKERR_PW_TOO_SHORT                       = 0x81100003;
-    private const UInt32 OKERR_PW_TOO_Integer                     = 0x81100004;
+    private const UInt32 OKERR_PW_TOO_LONG                        = 0x81100004;
     private const UInt32 OKERR_PW_NOT_LOCKED                      = 0x81100005;
     private const UInt32 OKERR_ITEM_NOT_FOUND                     = 0x81200000;
     private const UInt32 OKERR_ITEMS_LEFT                         = 0x81200001;
@@ -320,7 +320,7 @@ namespace ralveRo2_lib {
       // The first SCardListReaders call passes a null buffer so the service only reports the
       // needed length. The second call fills a buffer of exactly that size. Any nonzero result
       // leaves the method returning false, with _lastError holding the service code.
-      uint hContext = SCARD_SCOPE_USER; // 0x0000
+      uint scope = SCARD_SCOPE_USER; // 0x0000
       //Pointer.
       IntPtr ptrhContext = Marshal.AllocHGlobal(Marshal.SizeOf(_hContext));
       _smartCardReaderConnected = false;
@@ -336,7 +336,7 @@ namespace ralveRo2_lib {
           _hCard = IntPtr.Zero;
           _smartCardConnected = false;
         }
-        _lastError = SCardEstablishContext(hContext, IntPtr.Zero, IntPtr.Zero, ref _hContext);
+        _lastError = SCardEstablishContext(scope, IntPtr.Zero, IntPtr.Zero, ref _hContext);
         if (_lastError == 0)
         {
           _lastError = 0;

@@ -66,14 +66,14 @@ namespace zenriRix.CombAPI
                         // The body is expected to contain a JSON array somewhere; text before the
                         // first '[' is dropped. With no '[', Substring(-1) throws and null is
                         // returned.
-                        int sqlPos = responseResult.IndexOf('[');
-                        string SubStr = responseResult.Substring(sqlPos);
-                        int count = SubStr.LastIndexOf(']');
+                        int arrayStart = responseResult.IndexOf('[');
+                        string SubStr = responseResult.Substring(arrayStart);
+                        int arrayEnd = SubStr.LastIndexOf(']');
 
                         // Remove drops exactly one character right after the last ']'. That
                         // character must exist: if ']' ends the text, Remove throws and null is
                         // returned.
-                        return JsonConvert.DeserializeObject<List<OrganisationsResponse>>(SubStr.Remove(count + 1, 1));
+                        return JsonConvert.DeserializeObject<List<OrganisationsResponse>>(SubStr.Remove(arrayEnd + 1, 1));
                     }
                 }
                 else

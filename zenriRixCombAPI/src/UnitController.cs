@@ -64,13 +64,13 @@ namespace zenriRix.CombAPI
 
                         // Text before the first '[' is skipped; if there is no '[' Substring
                         // throws and null is returned.
-                        int sqlPos = responseResult.IndexOf('[');
-                        string SubStr = responseResult.Substring(sqlPos);
-                        int count = SubStr.LastIndexOf(']');
+                        int arrayStart = responseResult.IndexOf('[');
+                        string SubStr = responseResult.Substring(arrayStart);
+                        int arrayEnd = SubStr.LastIndexOf(']');
 
                         // The single character right after the last ']' is removed; if ']' is the
                         // final character, Remove throws and the result is null.
-                        return JsonConvert.DeserializeObject<List<UnitsResponse>>(SubStr.Remove(count + 1, 1));
+                        return JsonConvert.DeserializeObject<List<UnitsResponse>>(SubStr.Remove(arrayEnd + 1, 1));
                     }
                 }
                 else

@@ -63,13 +63,13 @@ namespace zenriRix.CombAPI
 
                         // Parsing starts at the first '['; a body without one throws and returns
                         // null.
-                        int sqlPos = responseResult.IndexOf('[');
-                        string SubStr = responseResult.Substring(sqlPos);
-                        int count = SubStr.LastIndexOf(']');
+                        int arrayStart = responseResult.IndexOf('[');
+                        string SubStr = responseResult.Substring(arrayStart);
+                        int arrayEnd = SubStr.LastIndexOf(']');
 
                         // Removes one character after the last ']'; when ']' is the last
                         // character, Remove throws and null is returned.
-                        return JsonConvert.DeserializeObject<List<UnitPersonResponse>>(SubStr.Remove(count + 1, 1));
+                        return JsonConvert.DeserializeObject<List<UnitPersonResponse>>(SubStr.Remove(arrayEnd + 1, 1));
                     }
 
                 }

@@ -41,8 +41,8 @@ namespace zenriRix.SoldeNia
             Heading = "Fingerprints";
             Info = "Please place your finger on the fingerprint sensor to capture biometric data.";
 
-            ralveRo2_lib.ralveRo2 fpdriver = new ralveRo2_lib.ralveRo2();
-            fpdriver.RFoff();
+            ralveRo2_lib.ralveRo2 cardReader = new ralveRo2_lib.ralveRo2();
+            cardReader.RFoff();
 
             PerformInit();
         }
