@@ -236,7 +236,6 @@ namespace meldaRen
                 {
                     int numDevice = 0;
                     SGFingerPrintManager fpm = new SGFingerPrintManager();
-                    SGFPMDeviceInfoParam pInfo = new SecuGen.FDxSDKPro.Windows.SGFPMDeviceInfoParam();
                     List<SecuDevice> result = new List<SecuDevice>();
 
                     try
@@ -323,7 +322,7 @@ namespace meldaRen
                     // HWND_MESSAGE (-3) as parent turns the form into a message-only window. It
                     // receives the SDK's messages but is never shown.
                     IntPtr HWND_MESSAGE = new IntPtr(-3);
-                    IntPtr res = SetParent(this.Handle, HWND_MESSAGE);
+                    SetParent(this.Handle, HWND_MESSAGE);
                 }
                 catch (Exception) { }
             }

@@ -386,7 +386,6 @@ namespace meldaRen
         /// </summary>
         public bool FindCardReader()
         {
-            int _scope = 0;
             // Unmanaged slot that receives the context handle. It is freed at the end on every
             // path, whether or not the calls succeeded.
             IntPtr _hContext = System.Runtime.InteropServices.Marshal.AllocHGlobal(
@@ -401,7 +400,7 @@ namespace meldaRen
                 SCardReleaseContext(hContext);
                 hContext = IntPtr.Zero;
             }
-            if (SCardEstablishContext((UInt32)_scope, System.IntPtr.Zero, System.IntPtr.Zero, _hContext) == 0)
+            if (SCardEstablishContext(SCARD_SCOPE_USER, System.IntPtr.Zero, System.IntPtr.Zero, _hContext) == 0)
             {
                 // The handle is pointer-sized, as are the field and the imports' handle parameters.
                 this.hContext = Marshal.ReadIntPtr(_hContext);

@@ -313,7 +313,7 @@ namespace ralveRo2_lib {
 
     #region Pulic Methods
 
-    //1.- Find a CardReader attached to the system.
+    //Find a CardReader attached to the system.
     public bool FindCardReader()
     {
      
@@ -321,8 +321,6 @@ namespace ralveRo2_lib {
       // needed length. The second call fills a buffer of exactly that size. Any nonzero result
       // leaves the method returning false, with _lastError holding the service code.
       uint scope = SCARD_SCOPE_USER; // 0x0000
-      //Pointer.
-      IntPtr ptrhContext = Marshal.AllocHGlobal(Marshal.SizeOf(_hContext));
       _smartCardReaderConnected = false;
       try
       {
@@ -454,16 +452,11 @@ namespace ralveRo2_lib {
         _lastError = OKERRscard__E_PSCS_LIB_EXCEPTION;
         _lastErrorMessage = ex.Message;
       }
-      //Free pointer.
-      finally
-      {
-        Marshal.FreeHGlobal(ptrhContext);
-      }
 
       return _smartCardReaderConnected;
     }
 
-    //2.-Find a Card Attached to CardReader.
+    //Find a Card Attached to CardReader.
     public bool FindCard()
     {
       // The card is opened in shared mode and asks for T=1 only. The protocol the service actually
@@ -548,7 +541,7 @@ namespace ralveRo2_lib {
       return null;
     }
 
-    //3.- Switches the smart card radio frequency on or off.
+    //Switches the smart card radio frequency on or off.
     public bool RFModulation(bool on)
     {
       // Switching the field needs a direct connection to the reader, with no protocol and no card
@@ -642,7 +635,7 @@ namespace ralveRo2_lib {
       return (uint)((FILE_DEVICE_SMARTCARD << 16) | ((FILE_ANY_ACCESS) << 14) | (code << 2) | (METHOD_BUFFERED));
     }
 
-    //4.- Disconnect from card.
+    //Disconnect from card.
     public bool DisconnectCard()
     {
         //Disconnect from card.
@@ -661,7 +654,7 @@ namespace ralveRo2_lib {
       return true;
     }
 
-    //4.- Send APDU to the card.
+    //Send APDU to the card.
     public byte[] SendAPDU(byte[] apdu)
     {
       SCard_IO_Request ioReq;
@@ -687,7 +680,7 @@ namespace ralveRo2_lib {
       if (_lastError == 0)
       {
         //Clean response buffer
-        var cleanResponseBuffer = new byte[(int)recvLength];
+        var cleanResponseBuffer = new byte[recvLength];
         Array.Copy(recvBuffer, cleanResponseBuffer, recvLength);
 
         return cleanResponseBuffer;

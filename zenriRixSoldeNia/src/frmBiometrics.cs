@@ -205,7 +205,7 @@ namespace zenriRix.SoldeNia
             {
                 // Only Image counts as captured. The slots' designer placeholders sit in
                 // BackgroundImage, and slot prints are drawn into Image.
-                return target1.Image != null && target2.Image != null ? true : false;
+                return target1.Image != null && target2.Image != null;
             }
             catch (Exception e)
             {
@@ -245,7 +245,7 @@ namespace zenriRix.SoldeNia
             try
             {
                 List<SecuDevice> devices = SecuDevice.getDeviceList();
-                return devices != null && devices.Count > 0 ? true : false;
+                return devices != null && devices.Count > 0;
             }
             catch (Exception e)
             {
@@ -285,7 +285,6 @@ namespace zenriRix.SoldeNia
             }
             catch (Exception e)
             {
-                object b = e.ToString();
             }
             finally
             {
@@ -299,8 +298,8 @@ namespace zenriRix.SoldeNia
         {
             try
             {
-                // Integer division truncates before the conversion: 3 and 4 give 3.
-                return Convert.ToInt32((firstNumber + secondNumber) / 2);
+                // Integer division truncates: 3 and 4 give 3.
+                return (firstNumber + secondNumber) / 2;
             }
             catch (Exception e) { return 0; }
         }
@@ -330,11 +329,8 @@ namespace zenriRix.SoldeNia
             try
             {
                 frmMain.applicationInstance.ShowWaitForm("Uploading, please wait...", "We're uploading biometric data for this person. It might take a moment.");
-                UpdBioData data = new UpdBioData();
-                data.unitPersonId = person.unitPersonId;
                 // The template is built from both slots' minutiae and sent as Base64.
-                data.finger1 = Convert.ToBase64String(BuildPrintTemplate(m_RegMin1, m_RegMin2));
-                return UpdBioData.UploadBiometrics(data.unitPersonId, data.finger1, "");
+                return UpdBioData.UploadBiometrics(person.unitPersonId, Convert.ToBase64String(BuildPrintTemplate(m_RegMin1, m_RegMin2)), "");
             }
             catch (Exception e) { return false; }
             finally

@@ -44,7 +44,7 @@ namespace zenriRix.SoldeNia.Helpers {
                 SGUTIL_GetOutTemplateSize(512, inSize, template, 256, ref outSize);
                 outTemplate = new byte[outSize];
                 SGUTIL_ConvertTemplate(512, inSize, template, 256, outSize, outTemplate);
-                return (int)outTemplate[29];
+                return outTemplate[29];
             } catch (Exception) {
             }
 
