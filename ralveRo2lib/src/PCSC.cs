@@ -629,10 +629,10 @@ namespace ralveRo2_lib {
       // The result is 0x31 << 16, with a zero access field at bit 14, the code shifted left by 2,
       // and a zero method field. For 3500 that is 0x310000 | 0x36B0, giving 0x3136B0. The code is
       // not masked, so a value of 4096 or more would spill into bit 14 and above.
-      int FILE_DEVICE_SMARTCARD = 0x31;
+      uint FILE_DEVICE_SMARTCARD = 0x31;
       uint FILE_ANY_ACCESS = 0;
       uint METHOD_BUFFERED = 0;
-      return (uint)((FILE_DEVICE_SMARTCARD << 16) | ((FILE_ANY_ACCESS) << 14) | (code << 2) | (METHOD_BUFFERED));
+      return (FILE_DEVICE_SMARTCARD << 16) | ((FILE_ANY_ACCESS) << 14) | (code << 2) | (METHOD_BUFFERED);
     }
 
     //Disconnect from card.
